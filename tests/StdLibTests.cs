@@ -48,10 +48,11 @@ namespace StdLibTests
         }
 
         [Fact]
-        public void NullBytesFailAndKeepValue()
+        public void NullOrShortBytesFailAndKeepValue()
         {
             Sample value = m_Sample;
             Assert.False(new MemoryMapper().ConvertBytesToClass(null, ref value));
+            Assert.False(new MemoryMapper().ConvertBytesToClass(new byte[] { 1, 2, 3 }, ref value));
             Assert.Equal(m_Sample, value);
         }
 

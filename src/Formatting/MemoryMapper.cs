@@ -23,17 +23,24 @@ namespace EVRIVIK.StdLib.Formatting
 
         public bool ConvertBytesToClass<T>(byte[] bytesIn, ref T classOut) 
         {
+            IntPtr pIn = IntPtr.Zero;
             try
             {   
-                IntPtr pIn = Marshal.AllocHGlobal(bytesIn.Length);
+                // A buffer shorter than T would be read past its end.
+                if (bytesIn.Length < Marshal.SizeOf(typeof(T)))
+                    return false;
+                pIn = Marshal.AllocHGlobal(bytesIn.Length);
                 Marshal.Copy(bytesIn, 0, pIn, bytesIn.Length);
                 // Assigned only on success; on failure classOut keeps its prior value.
                 classOut = (T)Marshal.PtrToStructure(pIn, typeof(T));
-                Marshal.FreeHGlobal(pIn);
             }
             catch (Exception) // eat all exceptions, we don't care what they are
             {
                 return false;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pIn);
             }
 
             return true;
@@ -45,16 +52,20 @@ namespace EVRIVIK.StdLib.Formatting
         /// </summary>
         public void ConvertClassToBytes<T>(ref byte[] bytesOut, T classIn)
         {
+            IntPtr pIn = IntPtr.Zero;
             try
             {
-                IntPtr pIn = Marshal.AllocHGlobal(Marshal.SizeOf(classIn));
+                pIn = Marshal.AllocHGlobal(Marshal.SizeOf(classIn));
                 // False since the fresh block holds no earlier structure to free.
                 Marshal.StructureToPtr(classIn, pIn, false);
                 Marshal.Copy(pIn, bytesOut, 0, Marshal.SizeOf(classIn));
-                Marshal.FreeHGlobal(pIn);
             }
             catch (Exception) // eat all exceptions, we don't care what they are
             {
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pIn);
             }
             
         }
@@ -64,16 +75,20 @@ namespace EVRIVIK.StdLib.Formatting
 		// Outside the try, so a failure here reaches the caller; later failures return this
 		// zero-filled array.
 		byte[] bytesOut = new byte[Marshal.SizeOf(classIn)];
+		IntPtr pIn = IntPtr.Zero;
 		try
 		{
-		    IntPtr pIn = Marshal.AllocHGlobal(Marshal.SizeOf(classIn));
+		    pIn = Marshal.AllocHGlobal(Marshal.SizeOf(classIn));
 		    Marshal.StructureToPtr(classIn, pIn, false);
 		    Marshal.Copy(pIn, bytesOut, 0, Marshal.SizeOf(classIn));
-		    Marshal.FreeHGlobal(pIn);
 		    return bytesOut;
 		}
 		catch (Exception) // eat all exceptions, we don't care what they are
 		{
+		}
+		finally
+		{
+		    Marshal.FreeHGlobal(pIn);
 		}
 		return bytesOut;
 	}

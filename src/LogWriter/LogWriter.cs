@@ -43,9 +43,15 @@ namespace EVRIVIK.StdLib.LogWriter
 			
 				// Get a writer and write to log file
 				writer = File.AppendText( m_Root + DateTime.Today.ToString("yyyy.MM.dd") + ".log" );
-				writer.WriteLine(message);
-				// Closing per entry flushes it and frees the file.
-				writer.Close();
+				try
+				{
+					writer.WriteLine(message);
+				}
+				finally
+				{
+					// Closing per entry flushes it and frees the file.
+					writer.Close();
+				}
 
 				// Write to Console
 				Console.WriteLine(message);
